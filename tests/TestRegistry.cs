@@ -32,7 +32,7 @@ namespace NX_Security_Utility.Tests
             }
         }
 
-        // The security value as the installer leaves it, or null to remove the key.
+        // Recreates the key holding only this security value; null leaves the key removed.
         public static void SetSecurityValue(byte[] value)
         {
             Registry.LocalMachine.DeleteSubKeyTree(SecurityKey, false);
