@@ -67,6 +67,7 @@ internal class Utils
 
         List<int> OmegaPos = new List<int>();
         List<int> muPos = new List<int>();
+        List<byte> bytes = new List<byte>();
 
         foreach (byte b in array)
         {   
@@ -86,11 +87,12 @@ internal class Utils
                     muPos.Add(length);
                 }
 
+                bytes.Add(b);
                 length++;
             }
         }
 
-        char[] chars = m_enc.GetChars(array, 0, length);
+        char[] chars = m_enc.GetChars(bytes.ToArray(), 0, length);
 
         foreach (int omegapos in OmegaPos)
         {
@@ -261,6 +263,7 @@ internal class Utils
                 // The value is named after the port with a trailing colon, for example "COM1:",
                 // and holds "baud,parity,data bits,stop bits". Fewer than four fields throws.
                 object settings = parentKey.GetValue(port.PortName+":");
+                parentKey.Close();
                 if (settings != null)
                 {
                     string[] values = settings.ToString().Split(new char[] { ',' });
@@ -322,6 +325,10 @@ internal class Utils
     public static int ResizeFile(string filename, uint newSize)
     {
         FileInfo nnfo = new FileInfo(filename);
+        if (!nnfo.Exists)
+        {
+            return 1;
+        }
 
         long length = nnfo.Length;
 

@@ -27,6 +27,7 @@ namespace NX_Security_Utility.Tests
 
             Assert.Equal("OK", Utils.ByteArrayToString(new byte[] { (byte)'O', (byte)'K', Utils.ACK, 0, (byte)'X' }));
             Assert.Equal("5Ω μA", Utils.ByteArrayToString(new byte[] { (byte)'5', Utils.OmegaPro, (byte)' ', Utils.MuSolo, (byte)'A', 0 }));
+            Assert.Equal("5Ω", Utils.ByteArrayToString(new byte[] { Utils.ACK, (byte)'5', Utils.OmegaPro, 0 }));
         }
 
         [Theory]
@@ -100,6 +101,7 @@ namespace NX_Security_Utility.Tests
 
             Assert.Equal(0, Utils.ResizeFile(longFile, 8));
             Assert.Equal(0, Utils.ResizeFile(shortFile, 8));
+            Assert.Equal(1, Utils.ResizeFile(longFile + ".missing", 8));
             Assert.Equal("three\n", File.ReadAllText(longFile));
             Assert.Equal("one\n", File.ReadAllText(shortFile));
         }

@@ -150,6 +150,7 @@ namespace NX_Security_Utility
                 m_fileName = dialog.FileName;
                 textBoxFileLocation.Text = m_fileName;
             }
+            dialog.Dispose();
         }
     }
 }

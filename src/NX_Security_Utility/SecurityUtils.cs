@@ -104,6 +104,7 @@ namespace NX_Security_Utility
                 if (null != key)
                 {
                     object objValue = key.GetValue(SecuritySubKey);
+                    key.Close();
                     if (null != objValue)
                     {
                         byte[] encryptedValue = (byte[])objValue;
@@ -159,14 +160,17 @@ namespace NX_Security_Utility
 
                 success = true;
             }
+            if (null != regKey)
+            {
+                regKey.Close();
+            }
 
             return success;
         }   // WriteSecurityFilePath
 
         public static bool WriteDisabledSecurityFilePath()
         {
-            WriteSecurityFilePath(m_disabledFilePath);
-            return false;
+            return WriteSecurityFilePath(m_disabledFilePath);
         }   // WriteDisabledSecurityFilePath
 
 
@@ -179,6 +183,10 @@ namespace NX_Security_Utility
             if (null != regKey && null != regKey.GetValue(SecuritySubKey))
             {
                 success = true;
+            }
+            if (null != regKey)
+            {
+                regKey.Close();
             }
 
             return success;
