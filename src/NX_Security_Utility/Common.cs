@@ -33,30 +33,30 @@ namespace NX_Security_Utility
         public static string EncryptToString(string input)
         {
             byte[] inputArray = UTF8Encoding.UTF8.GetBytes(input);
-            DESCryptoServiceProvider tdes = new DESCryptoServiceProvider();
-            tdes.Key = DesKeyBlob;
-            tdes.Mode = CipherMode.ECB;
-            tdes.Padding = PaddingMode.PKCS7;
-            ICryptoTransform cTransform = tdes.CreateEncryptor();
+            DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+            des.Key = DesKeyBlob;
+            des.Mode = CipherMode.ECB;
+            des.Padding = PaddingMode.PKCS7;
+            ICryptoTransform cTransform = des.CreateEncryptor();
             byte[] resultArray = 
               cTransform.TransformFinalBlock(inputArray, 0, 
               inputArray.Length);
-            tdes.Clear();
+            des.Clear();
             return Convert.ToBase64String(resultArray, 0, resultArray.Length);
         }
 
         public static byte[] Encrypt(string input)
         {
             byte[] inputArray = UTF8Encoding.UTF8.GetBytes(input);
-            DESCryptoServiceProvider tdes = new DESCryptoServiceProvider();
-            tdes.Key = DesKeyBlob;
-            tdes.Mode = CipherMode.ECB;
-            tdes.Padding = PaddingMode.PKCS7;
-            ICryptoTransform cTransform = tdes.CreateEncryptor();
+            DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+            des.Key = DesKeyBlob;
+            des.Mode = CipherMode.ECB;
+            des.Padding = PaddingMode.PKCS7;
+            ICryptoTransform cTransform = des.CreateEncryptor();
             byte[] resultArray =
               cTransform.TransformFinalBlock(inputArray, 0,
               inputArray.Length);
-            tdes.Clear();
+            des.Clear();
             return resultArray;
         }
 
@@ -65,13 +65,13 @@ namespace NX_Security_Utility
             byte[] resultArray = null;
             try
             {
-                DESCryptoServiceProvider tdes = new DESCryptoServiceProvider();
-                tdes.Key = DesKeyBlob;
-                tdes.Mode = CipherMode.ECB;
-                tdes.Padding = PaddingMode.PKCS7;
-                ICryptoTransform cTransform = tdes.CreateDecryptor();
+                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+                des.Key = DesKeyBlob;
+                des.Mode = CipherMode.ECB;
+                des.Padding = PaddingMode.PKCS7;
+                ICryptoTransform cTransform = des.CreateDecryptor();
                 resultArray = cTransform.TransformFinalBlock(input, 0, length);
-                tdes.Clear();
+                des.Clear();
             }
             catch (CryptographicException e)
             {
@@ -83,13 +83,13 @@ namespace NX_Security_Utility
         public static string Decrypt(string input)
         {
             byte[] inputArray = Convert.FromBase64String(input);
-            DESCryptoServiceProvider tdes = new DESCryptoServiceProvider();
-            tdes.Key = DesKeyBlob;
-            tdes.Mode = CipherMode.ECB;
-            tdes.Padding = PaddingMode.PKCS7;
-            ICryptoTransform cTransform = tdes.CreateDecryptor();
+            DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+            des.Key = DesKeyBlob;
+            des.Mode = CipherMode.ECB;
+            des.Padding = PaddingMode.PKCS7;
+            ICryptoTransform cTransform = des.CreateDecryptor();
             byte[] resultArray = cTransform.TransformFinalBlock(inputArray, 0, inputArray.Length);
-            tdes.Clear();
+            des.Clear();
             return UTF8Encoding.UTF8.GetString(resultArray);
         }
     }
