@@ -11,8 +11,8 @@ namespace NX_Security_Utility
     {
         // security registry key path
         static string SecurityRegKey = @"SOFTWARE\Lorvelio\NX Reg";
-        // security reg sub key name
-        static string SecuritySubKey = "NX Reg";
+        // security reg value name
+        static string SecurityValueName = "NX Reg";
         // security file path if security turned off
         const string m_disabledFilePath = "%To(}+!v3ggK:23";
         static bool m_encryptionIsOn = true;
@@ -103,7 +103,7 @@ namespace NX_Security_Utility
                 RegistryKey key = Registry.LocalMachine.OpenSubKey(SecurityRegKey); 
                 if (null != key)
                 {
-                    object objValue = key.GetValue(SecuritySubKey);
+                    object objValue = key.GetValue(SecurityValueName);
                     key.Close();
                     if (null != objValue)
                     {
@@ -148,7 +148,7 @@ namespace NX_Security_Utility
             // open the registry key
             RegistryKey regKey = Registry.LocalMachine.OpenSubKey(SecurityRegKey, true);
             byte[] encryptedData = null;
-            if (null != regKey && null != regKey.GetValue(SecuritySubKey))
+            if (null != regKey && null != regKey.GetValue(SecurityValueName))
             {
                 // encrypt the value before writing to the registry
                 if (m_encryptionIsOn)
@@ -156,7 +156,7 @@ namespace NX_Security_Utility
                     encryptedData = Encryption.Encrypt(filePath);
                 }
 
-                regKey.SetValue(SecuritySubKey, encryptedData);       // write the encrypted path to the registry
+                regKey.SetValue(SecurityValueName, encryptedData);       // write the encrypted path to the registry
 
                 success = true;
             }
@@ -180,7 +180,7 @@ namespace NX_Security_Utility
         {
             bool success = false;
             RegistryKey regKey = Registry.LocalMachine.OpenSubKey(SecurityRegKey);
-            if (null != regKey && null != regKey.GetValue(SecuritySubKey))
+            if (null != regKey && null != regKey.GetValue(SecurityValueName))
             {
                 success = true;
             }
