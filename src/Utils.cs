@@ -324,16 +324,16 @@ internal class Utils
     /// </summary>
     public static int ResizeFile(string filename, uint newSize)
     {
-        FileInfo nnfo = new FileInfo(filename);
-        if (!nnfo.Exists)
+        FileInfo fileInfo = new FileInfo(filename);
+        if (!fileInfo.Exists)
         {
             return 1;
         }
 
-        long length = nnfo.Length;
+        long length = fileInfo.Length;
 
         // only care about trimming
-        if (((long)newSize) < length)
+        if (newSize < length)
         {
             try
             {
@@ -367,7 +367,7 @@ internal class Utils
                 // copy the rest of the file to the new file
                 while (true)
                 {
-                    int read = readFile.Read(buffer, 0, 4096);
+                    int read = readFile.Read(buffer, 0, buffer.Length);
                     if (read > 0)
                     {
                         writeFile.Write(buffer, 0, read);
