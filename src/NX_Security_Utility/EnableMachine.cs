@@ -40,7 +40,6 @@ namespace NX_Security_Utility
             // initial values of controls
             this.checkBoxEnableSecurity.Checked = m_enabled;
             this.textBoxFileLocation.Text = m_fileName;
-            this.checkBoxEnableSecurity.Checked = m_enabled;
             // When m_enabled is true, setting Checked above raised CheckedChanged, which also
             // enabled the browse button.
             this.textBoxFileLocation.Enabled = m_enabled;
