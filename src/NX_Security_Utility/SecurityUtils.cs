@@ -108,13 +108,12 @@ namespace NX_Security_Utility
                     if (null != objValue)
                     {
                         byte[] encryptedValue = (byte[])objValue;
-                        int len = encryptedValue.Length;
                         // decrypt the value before using it
                         string decryptedValue;
 
                         if (m_encryptionIsOn)
                         {
-                            decryptedValue = Encryption.Decrypt(encryptedValue, len);
+                            decryptedValue = Encryption.Decrypt(encryptedValue, encryptedValue.Length);
                         }
                         else
                         {
@@ -264,7 +263,6 @@ namespace NX_Security_Utility
                 FileStream fs = File.Open(path, FileMode.Open, FileAccess.Read);
                 using (var r = new BinaryReader(fs))       // auto dispose of binary reader instance
                 {
-                    byte b = 0;
                     long pos = 0;
 
                     while (r.BaseStream.Position < r.BaseStream.Length)
@@ -285,8 +283,7 @@ namespace NX_Security_Utility
                         int i = 0;
                         while (pos < stopPos)
                         {
-                            b = r.ReadByte();       // grab a byte
-                            valBytes[i++] = b;
+                            valBytes[i++] = r.ReadByte();       // grab a byte
 
                             pos = r.BaseStream.Position;
                         }
